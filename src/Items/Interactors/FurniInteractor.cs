@@ -1,0 +1,25 @@
+using Dallatro.HabboHotel.GameClients;
+using Dallatro.HabboHotel.Rooms;
+
+namespace Dallatro.HabboHotel.Items.Interactors
+{
+    internal abstract class FurniInteractor
+    {
+        internal abstract void OnPlace(GameClient Session, RoomItem Item);
+
+        internal abstract void OnRemove(GameClient Session, RoomItem Item);
+
+        internal abstract void OnTrigger(GameClient Session, RoomItem Item, int Request, bool UserHasRights, RoomUser User);
+
+        internal static FurniInteractor Create(string InteractionType)
+        {
+            switch (InteractionType)
+            {
+                case "newbie_present":
+                    return new InteractorNewbiePresent();
+                default:
+                    return new InteractorGenericSwitch();
+            }
+        }
+    }
+}

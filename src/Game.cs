@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using Dallatro.HabboHotel.Catalogs;
 using Dallatro.HabboHotel.GameClients;
 using Dallatro.HabboHotel.Items;
 using Dallatro.HabboHotel.RoomBots;
@@ -16,6 +17,7 @@ namespace Dallatro
         private readonly BanManager BanManager;
         private readonly RoomManager RoomManager;
         private readonly BotManager BotManager;
+        private readonly Catalog Catalog = new Catalog();
         private readonly Dictionary<uint, Item> Items = new Dictionary<uint, Item>();
         private readonly Dictionary<string, uint> Fuses = new Dictionary<string, uint>();
 
@@ -33,9 +35,11 @@ namespace Dallatro
                     Items[Convert.ToUInt32(Row["id"])] = new Item(Row);
 
                 RoomManager = new RoomManager(dbClient);
+                Catalog.Initialize(dbClient);
             }
 
             BotManager = new BotManager();
+            Catalog.InitCache();
         }
 
         internal bool HasFuse(uint Rank, string Fuse)
@@ -57,6 +61,11 @@ namespace Dallatro
         internal BotManager GetBotManager()
         {
             return BotManager;
+        }
+
+        internal Catalog GetCatalog()
+        {
+            return Catalog;
         }
 
         internal GameClientManager GetClientManager()

@@ -101,6 +101,21 @@ namespace Dallatro.HabboHotel.GameClients
                 Client.SendMessage(Message);
         }
 
+        internal void GiveAllOnlineCredits(int Amount)
+        {
+            foreach (GameClient Client in GetLoggedInClients())
+            {
+                Client.GetHabbo().Credits += Amount;
+                Client.GetHabbo().UpdateCreditsBalance();
+            }
+        }
+
+        internal void GiveAllOnlineBadge(string Badge)
+        {
+            foreach (GameClient Client in GetLoggedInClients())
+                Client.GetHabbo().GetBadgeComponent().GiveBadge(Badge, true);
+        }
+
         internal void DisconnectAll()
         {
             List<GameClient> All;

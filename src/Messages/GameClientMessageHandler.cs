@@ -50,6 +50,9 @@ namespace Dallatro.Messages
                 case 392:
                     UseFurni((uint)Request.PopWiredInt32(), Request.PopWiredInt32());
                     break;
+                case 101:
+                    Session.SendMessage(FonixEnvironment.GetGame().GetCatalog().GetIndex(Session.GetHabbo().Rank));
+                    break;
             }
         }
 

@@ -4,15 +4,12 @@ using Dallatro.HabboHotel.Rooms;
 using Dallatro.Messages;
 using System.Linq;
 using System.Text;
-using Dallatro.HabboHotel.Users.Inventory.Pets;
 using Dallatro.Core;
 using System.Data;
 using Dallatro.Storage;
-using Dallatro.HabboHotel.Quests;
 using System.Threading.Tasks;
 using Dallatro.HabboHotel.Users;
 using Dallatro.HabboHotel.Users.Authenticator;
-using Dallatro.IRCBot;
 
 namespace Dallatro.HabboHotel.Misc
 {

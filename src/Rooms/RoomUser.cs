@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using Dallatro.HabboHotel.GameClients;
+using Dallatro.HabboHotel.Misc;
 using Dallatro.Messages;
 
 namespace Dallatro.HabboHotel.Rooms
@@ -106,6 +107,9 @@ namespace Dallatro.HabboHotel.Rooms
 
         internal void Chat(GameClient Session, string Message, bool Shout)
         {
+            if (Message.StartsWith(":") && ChatCommandHandler.Parse(Session, Message.Substring(1)))
+                return;
+
             if (Session.GetHabbo().Muted)
             {
                 Session.SendNotif("You are muted.");

@@ -2,7 +2,10 @@ using System;
 using System.Data;
 using Dallatro.HabboHotel.GameClients;
 using Dallatro.HabboHotel.Rooms;
+using Dallatro.HabboHotel.Users.Badges;
 using Dallatro.HabboHotel.Users.Inventory;
+using Dallatro.Messages;
+using Dallatro.Storage;
 
 namespace Dallatro.HabboHotel.Users
 {
@@ -21,6 +24,8 @@ namespace Dallatro.HabboHotel.Users
         internal bool Muted;
         internal uint CurrentRoomId;
         internal bool SpectatorMode;
+        internal string Xapp;
+        private BadgeComponent BadgeComponent;
         private InventoryComponent InventoryComponent;
         private AvatarEffectsInventoryComponent AvatarEffectsInventoryComponent;
 
@@ -59,6 +64,67 @@ namespace Dallatro.HabboHotel.Users
                 InventoryComponent = new InventoryComponent(Id);
 
             return InventoryComponent;
+        }
+
+        internal BadgeComponent GetBadgeComponent()
+        {
+            if (BadgeComponent == null)
+                BadgeComponent = new BadgeComponent(this);
+
+            return BadgeComponent;
+        }
+
+        internal void UpdateCreditsBalance()
+        {
+            using (DatabaseClient dbClient = FonixEnvironment.GetDatabase().GetClient())
+            {
+                dbClient.AddParamWithValue("credits", Credits);
+                dbClient.AddParamWithValue("id", Id);
+                dbClient.query("UPDATE users SET credits = @credits WHERE id = @id");
+            }
+
+            ServerMessage Message = new ServerMessage(6);
+            Message.AppendStringWithBreak(Credits + ".0");
+            SendToClient(Message);
+        }
+
+        internal void UpdateActivityPointsBalance(bool InDatabase)
+        {
+            if (InDatabase)
+            {
+                using (DatabaseClient dbClient = FonixEnvironment.GetDatabase().GetClient())
+                {
+                    dbClient.AddParamWithValue("pixels", ActivityPoints);
+                    dbClient.AddParamWithValue("id", Id);
+                    dbClient.query("UPDATE users SET activity_points = @pixels WHERE id = @id");
+                }
+            }
+
+            ServerMessage Message = new ServerMessage(438);
+            Message.AppendInt32(ActivityPoints);
+            SendToClient(Message);
+        }
+
+        internal void Mute()
+        {
+            Muted = true;
+
+            if (GetClient() != null)
+                GetClient().SendNotif("You have been muted by a moderator.");
+        }
+
+        internal void Unmute()
+        {
+            Muted = false;
+
+            if (GetClient() != null)
+                GetClient().SendNotif("You have been unmuted.");
+        }
+
+        private void SendToClient(ServerMessage Message)
+        {
+            if (GetClient() != null)
+                GetClient().SendMessage(Message);
         }
 
         internal AvatarEffectsInventoryComponent GetAvatarEffectsInventoryComponent()

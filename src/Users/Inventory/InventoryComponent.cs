@@ -50,6 +50,54 @@ namespace Dallatro.HabboHotel.Users.Inventory
             }
         }
 
+        internal void UpdateItems(bool FromDatabase)
+        {
+            if (FromDatabase)
+                LoadItems();
+
+            SendInventory();
+        }
+
+        internal void ClearItems()
+        {
+            using (DatabaseClient dbClient = FonixEnvironment.GetDatabase().GetClient())
+            {
+                dbClient.AddParamWithValue("user_id", UserId);
+                dbClient.query("DELETE FROM user_items WHERE user_id = @user_id");
+            }
+
+            lock (Items)
+            {
+                Items.Clear();
+            }
+
+            SendInventory();
+        }
+
+        private void SendInventory()
+        {
+            GameClient Client = FonixEnvironment.GetGame().GetClientManager().GetClientByHabbo(UserId);
+
+            if (Client == null)
+                return;
+
+            ServerMessage Message = new ServerMessage(140);
+
+            lock (Items)
+            {
+                Message.AppendInt32(Items.Count);
+
+                foreach (UserItem Item in Items)
+                {
+                    Message.AppendUInt(Item.Id);
+                    Message.AppendInt32(FonixEnvironment.GetGame().GetItem(Item.BaseItem).SpriteId);
+                    Message.AppendStringWithBreak(Item.ExtraData);
+                }
+            }
+
+            Client.SendMessage(Message);
+        }
+
         internal UserItem GetItem(uint Id)
         {
             lock (Items)

@@ -7,6 +7,7 @@ using Dallatro.HabboHotel.Items;
 using Dallatro.HabboHotel.RoomBots;
 using Dallatro.HabboHotel.Rooms;
 using Dallatro.HabboHotel.Users;
+using Dallatro.HabboHotel.Wired;
 using Dallatro.Storage;
 
 namespace Dallatro
@@ -18,6 +19,7 @@ namespace Dallatro
         private readonly RoomManager RoomManager;
         private readonly BotManager BotManager;
         private readonly Catalog Catalog = new Catalog();
+        private readonly WiredFunctions WiredFunctions = new WiredFunctions();
         private readonly Dictionary<uint, Item> Items = new Dictionary<uint, Item>();
         private readonly Dictionary<string, uint> Fuses = new Dictionary<string, uint>();
 
@@ -61,6 +63,11 @@ namespace Dallatro
         internal BotManager GetBotManager()
         {
             return BotManager;
+        }
+
+        internal WiredFunctions GetWiredFunctions()
+        {
+            return WiredFunctions;
         }
 
         internal Catalog GetCatalog()

@@ -240,6 +240,19 @@ namespace Dallatro.HabboHotel.Rooms
                 Other.SerializeStatus(Statuses);
 
             Session.SendMessage(Statuses);
+
+            FonixEnvironment.GetGame().GetWiredFunctions().WiredOnEnterRoom(Session, User);
+
+            Thread Periodically = new Thread(() =>
+            {
+                try
+                {
+                    FonixEnvironment.GetGame().GetWiredFunctions().WiredPeriodically(Session, User);
+                }
+                catch (Exception) { }
+            });
+            Periodically.IsBackground = true;
+            Periodically.Start();
         }
 
         internal void RemoveUserFromRoom(GameClient Session, bool NotifyClient, bool NotifyKick)

@@ -32,7 +32,6 @@ namespace Dallatro.HabboHotel.Rooms
         internal bool IsWalking;
         internal int GoalX;
         internal int GoalY;
-        private string Status = "";
 
         internal RoomUser(uint HabboId, Room Room, GameClient Client, int VirtualId, int InternalRoomID)
         {
@@ -92,17 +91,24 @@ namespace Dallatro.HabboHotel.Rooms
             if (BestRotation < 0)
             {
                 IsWalking = false;
-                Status = "";
                 UpdateNeeded = true;
                 return;
             }
+
+            if (Client != null)
+                FonixEnvironment.GetGame().GetWiredFunctions().WiredOffFurni(Client, this);
+
+            if (!IsWalking)
+                return;
 
             X += StepX[BestRotation];
             Y += StepY[BestRotation];
             Z = Room.TileHeight(X, Y);
             RotBody = BestRotation;
-            Status = "mv " + X + "," + Y + "," + Z.ToString(CultureInfo.InvariantCulture);
             UpdateNeeded = true;
+
+            if (Client != null)
+                FonixEnvironment.GetGame().GetWiredFunctions().WiredOnFurni(Client, this);
         }
 
         internal void Chat(GameClient Session, string Message, bool Shout)
@@ -123,6 +129,7 @@ namespace Dallatro.HabboHotel.Rooms
             Chat.AppendInt32(VirtualId);
             Chat.AppendStringWithBreak(Message);
             Room.SendMessage(Chat);
+            FonixEnvironment.GetGame().GetWiredFunctions().WiredSayKeyword(Session, this, Message);
         }
 
         internal void CarryItem(int Item)
@@ -155,10 +162,7 @@ namespace Dallatro.HabboHotel.Rooms
             Message.AppendInt32(Y);
             Message.AppendStringWithBreak(Z.ToString(CultureInfo.InvariantCulture));
             Message.AppendInt32(RotBody);
-            Message.AppendStringWithBreak("/" + Status + "/");
-
-            if (!IsWalking)
-                Status = "";
+            Message.AppendStringWithBreak(IsWalking ? "/mv " + X + "," + Y + "," + Z.ToString(CultureInfo.InvariantCulture) + "/" : "//");
         }
     }
 }

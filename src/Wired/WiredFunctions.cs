@@ -93,7 +93,7 @@ namespace Dallatro.HabboHotel.Wired
         {
             // One client serves every lookup in this call. The using block releases it on every
             // return path.
-            using (DatabaseClient MySqlClient = PelritorEnvironment.GetDatabase().GetClient())
+            using (DatabaseClient MySqlClient = FonixEnvironment.GetDatabase().GetClient())
             {
                 // Recorrido para el control del disparo del trigger en el user walks off
                 foreach (RoomItem trigger in Session.GetHabbo().CurrentRoom.FloorItems.Values)
@@ -427,7 +427,7 @@ namespace Dallatro.HabboHotel.Wired
         {
             // One client serves every lookup in this call. The using block releases it on every
             // return path.
-            using (DatabaseClient MySqlClient = PelritorEnvironment.GetDatabase().GetClient())
+            using (DatabaseClient MySqlClient = FonixEnvironment.GetDatabase().GetClient())
             {
                 // Recorrido para el control del disparo del trigger en el user walks on
                 foreach (RoomItem trigger in Session.GetHabbo().CurrentRoom.FloorItems.Values)
@@ -720,7 +720,7 @@ namespace Dallatro.HabboHotel.Wired
         public void WiredPeriodically(GameClient Session, RoomUser User)
         {
             // The client stays open for as long as the sleep loop below runs.
-            using (DatabaseClient MySqlClient = PelritorEnvironment.GetDatabase().GetClient())
+            using (DatabaseClient MySqlClient = FonixEnvironment.GetDatabase().GetClient())
             {
                 // Recorrido para el control del disparo del trigger del tiempo periodico
                 foreach (RoomItem trigger in Session.GetHabbo().CurrentRoom.FloorItems.Values)
@@ -773,7 +773,7 @@ namespace Dallatro.HabboHotel.Wired
         /// </summary>
         public void WiredSayKeyword(GameClient Session, RoomUser User, string Message)
         {
-            using (DatabaseClient MySqlClient = PelritorEnvironment.GetDatabase().GetClient())
+            using (DatabaseClient MySqlClient = FonixEnvironment.GetDatabase().GetClient())
             {
                 // Control de la acción
                 foreach (RoomItem action in Session.GetHabbo().CurrentRoom.FloorItems.Values)

@@ -15,6 +15,8 @@ namespace Dallatro.HabboHotel.Items.Interactors
         {
             switch (InteractionType)
             {
+                case "wired":
+                    return new Interactorwired();
                 case "newbie_present":
                     return new InteractorNewbiePresent();
                 default:

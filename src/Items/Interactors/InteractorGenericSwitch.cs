@@ -24,6 +24,7 @@ namespace Dallatro.HabboHotel.Items.Interactors
             int.TryParse(Item.ExtraData, out State);
             Item.ExtraData = ((State + 1) % Modes).ToString();
             Item.UpdateState(true, true);
+            FonixEnvironment.GetGame().GetWiredFunctions().WiredStateIsChanged(Session, User);
         }
     }
 }

@@ -159,6 +159,28 @@ namespace Dallatro.Tests
         }
 
         [Fact]
+        public void W7_GameStartsMovesAndGameEndsWhispers()
+        {
+            Player Owner = Hotel.Login(1);
+            uint RoomId = Hotel.Room(Owner);
+            uint Counter = Hotel.RoomItem(RoomId, "es_counter", 0, 9, "2");
+            uint Lamp = Hotel.RoomItem(RoomId, "lamp_basic", 3, 3);
+            Hotel.RoomItem(RoomId, "wf_trg_game_starts", 1, 8);
+            Settings(Hotel.RoomItem(RoomId, "wf_act_move_rotate", 2, 8), 5, 1, "", (int)Lamp);
+            Hotel.RoomItem(RoomId, "wf_trg_game_ends", 3, 8);
+            Settings(Hotel.RoomItem(RoomId, "wf_act_show_message", 4, 8), 0, 0, "game over");
+            Hotel.Enter(RoomId, 1, Owner);
+
+            Owner.Connection.Send(392, (int)Counter, 1);
+            Assert.StartsWith(Lamp + "\u0002" + Hotel.VL(Sprite("lamp_basic"), 4, 3, 2), Owner.Connection.WaitFor(95).Body);
+            Assert.Equal("4,3,2", Db.Str("SELECT CONCAT_WS(',', x, y, rot) FROM room_items WHERE id = @p0", Lamp));
+            Assert.EndsWith("game over\u0002", Owner.Connection.WaitFor(25).Body);
+            Assert.Null(Owner.Connection.WaitFor(25, 800));
+            Assert.EndsWith("game over\u0002", Owner.Connection.WaitFor(25, 3000).Body);
+            Assert.Equal("0", Db.Str("SELECT extra_data FROM room_items WHERE id = @p0", Counter));
+        }
+
+        [Fact]
         public void W8_MoveOnlyOntoOpenTilesAndTeleportOntoSelected()
         {
             Player Owner = Hotel.Login(1);

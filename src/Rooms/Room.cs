@@ -19,6 +19,7 @@ namespace Dallatro.HabboHotel.Rooms
         internal readonly Dictionary<uint, RoomItem> FloorItems = new Dictionary<uint, RoomItem>();
         internal bool DiagonalEnabled = true;
         internal bool RoomMuted;
+        internal bool frzTimer;
 
         private readonly List<RoomUser> Users = new List<RoomUser>();
         private byte[,] GameMap;

@@ -25,6 +25,13 @@ namespace Dallatro.HabboHotel.Users
         internal uint CurrentRoomId;
         internal bool SpectatorMode;
         internal string Xapp;
+        internal int frzTeam;
+        internal int frzLives = 3;
+        internal int frzRange = 3;
+        internal int frzBalls = 1;
+        internal int frzBall;
+        internal bool frzShield;
+        internal bool frzFrozen;
         private BadgeComponent BadgeComponent;
         private InventoryComponent InventoryComponent;
         private AvatarEffectsInventoryComponent AvatarEffectsInventoryComponent;

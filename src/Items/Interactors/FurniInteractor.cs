@@ -17,6 +17,12 @@ namespace Dallatro.HabboHotel.Items.Interactors
             {
                 case "wired":
                     return new Interactorwired();
+                case "freeze_counter":
+                    return new InteractorFreezeCounter();
+                case "freeze_tile":
+                    return new InteractorFreezeTile();
+                case "freeze_gate":
+                    return new InteractorFreezeGate();
                 case "newbie_present":
                     return new InteractorNewbiePresent();
                 default:

@@ -13,8 +13,8 @@ namespace Dallatro.HabboHotel.Items.Interactors
     {
         /// <summary>
         /// Freezes tile Item2 as part of a blast started from tile Item. It only acts while the
-        /// round is running. The same User2 is passed for every tile, and only that user is checked
-        /// for a hit.
+        /// round is running. The player standing on tile Item2 is the one checked for a hit; with
+        /// nobody there, User2 (the thrower) is.
         /// </summary>
         public void ApplyFreeze(RoomItem Item, RoomItem Item2, RoomUser User2)
         {
@@ -69,6 +69,8 @@ namespace Dallatro.HabboHotel.Items.Interactors
                 // The hit applies only if the user stands on the frozen cell, has no shield, the
                 // round is still running, and is on a team. Team 0 means a spectator or an
                 // eliminated player.
+                foreach (RoomUser Victim in Item.GetRoom().UserList)
+                    if (!Victim.IsBot && Victim.X == Item2.GetX && Victim.Y == Item2.GetY) User2 = Victim;
                 if (User2.X == Item2.GetX && User2.Y == Item2.GetY && !User2.GetClient().GetHabbo().frzShield && Item.GetRoom().frzTimer && User2.GetClient().GetHabbo().frzTeam != 0)
                 {
                     // Runs on a pool thread because the freeze and shield phases below block for 5
@@ -340,7 +342,7 @@ namespace Dallatro.HabboHotel.Items.Interactors
                             int Team4 = 0;
                             // Counts players still on each team after this elimination. The round
                             // ends only when exactly one team has anyone left.
-                            foreach (RoomUser user in User2.GetRoom().UserList2)
+                            foreach (RoomUser user in User2.GetRoom().UserList)
                             {
                                 if (user.GetClient().GetHabbo().frzTeam == 1)
                                 {

@@ -4,6 +4,7 @@ using System.Data;
 using System.Threading;
 using Dallatro.HabboHotel.GameClients;
 using Dallatro.HabboHotel.Items;
+using Dallatro.HabboHotel.Misc;
 using Dallatro.Messages;
 using Dallatro.Storage;
 
@@ -66,7 +67,17 @@ namespace Dallatro.HabboHotel.Rooms
             CycleTimer = new Timer(OnCycle, null, 500, 500);
         }
 
+        [ThreadStatic] private static Room CommandRoom;
+        [ThreadStatic] private static RoomUser[] CommandUsers;
+
+        // Who is present. While a chat command runs, it sees the room's users as they were when it began, so
+        // its loops by index (":roomkick" removing users as it goes) skip no one; the room itself uses Present.
         internal RoomUser[] UserList
+        {
+            get { return CommandRoom == this ? CommandUsers : Present; }
+        }
+
+        private RoomUser[] Present
         {
             get
             {
@@ -77,13 +88,31 @@ namespace Dallatro.HabboHotel.Rooms
             }
         }
 
+        internal bool ParseCommand(GameClient Session, string Input)
+        {
+            Room OuterRoom = CommandRoom;
+            RoomUser[] OuterUsers = CommandUsers;
+            CommandUsers = Present;
+            CommandRoom = this;
+
+            try
+            {
+                return ChatCommandHandler.Parse(Session, Input);
+            }
+            finally
+            {
+                CommandRoom = OuterRoom;
+                CommandUsers = OuterUsers;
+            }
+        }
+
         internal int UserCount
         {
             get
             {
                 int Count = 0;
 
-                foreach (RoomUser User in UserList)
+                foreach (RoomUser User in Present)
                 {
                     if (!User.IsBot)
                         Count++;
@@ -105,7 +134,7 @@ namespace Dallatro.HabboHotel.Rooms
 
         internal RoomUser GetRoomUserByHabbo(uint HabboId)
         {
-            foreach (RoomUser User in UserList)
+            foreach (RoomUser User in Present)
             {
                 if (!User.IsBot && User.HabboId == HabboId)
                     return User;
@@ -116,7 +145,7 @@ namespace Dallatro.HabboHotel.Rooms
 
         internal RoomUser GetRoomUserByHabbo(string Username)
         {
-            foreach (RoomUser User in UserList)
+            foreach (RoomUser User in Present)
             {
                 if (!User.IsBot && User.GetClient() != null && string.Equals(User.GetClient().GetHabbo().Username, Username, StringComparison.OrdinalIgnoreCase))
                     return User;
@@ -127,7 +156,7 @@ namespace Dallatro.HabboHotel.Rooms
 
         internal void SendMessage(ServerMessage Message)
         {
-            foreach (RoomUser User in UserList)
+            foreach (RoomUser User in Present)
             {
                 if (User.GetClient() != null)
                     User.GetClient().SendMessage(Message);
@@ -208,7 +237,7 @@ namespace Dallatro.HabboHotel.Rooms
             ServerMessage Everyone = new ServerMessage(28);
             List<RoomUser> Visible = new List<RoomUser>();
 
-            foreach (RoomUser Other in UserList)
+            foreach (RoomUser Other in Present)
             {
                 if (Other == User || !Other.IsSpectator())
                     Visible.Add(Other);
@@ -227,7 +256,7 @@ namespace Dallatro.HabboHotel.Rooms
                 Newcomer.AppendInt32(1);
                 User.Serialize(Newcomer);
 
-                foreach (RoomUser Other in UserList)
+                foreach (RoomUser Other in Present)
                 {
                     if (Other != User && Other.GetClient() != null)
                         Other.GetClient().SendMessage(Newcomer);
@@ -297,7 +326,7 @@ namespace Dallatro.HabboHotel.Rooms
 
                 List<RoomUser> Updated = new List<RoomUser>();
 
-                foreach (RoomUser User in UserList)
+                foreach (RoomUser User in Present)
                 {
                     User.WalkStep();
 

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using Dallatro.HabboHotel.GameClients;
-using Dallatro.HabboHotel.Misc;
 using Dallatro.Messages;
 
 namespace Dallatro.HabboHotel.Rooms
@@ -113,7 +112,7 @@ namespace Dallatro.HabboHotel.Rooms
 
         internal void Chat(GameClient Session, string Message, bool Shout)
         {
-            if (Message.StartsWith(":") && ChatCommandHandler.Parse(Session, Message.Substring(1)))
+            if (Message.StartsWith(":") && Room.ParseCommand(Session, Message.Substring(1)))
                 return;
 
             if (Session.GetHabbo().Muted)

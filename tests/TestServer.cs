@@ -62,7 +62,7 @@ namespace Dallatro.Tests
             {
                 try
                 {
-                    using (TcpClient Probe = new TcpClient("127.0.0.1", Port))
+                    using (TcpClient Probe = new TcpClient(Config["game.tcp.bindip"], Port))
                     {
                         return Server;
                     }
@@ -154,7 +154,7 @@ namespace Dallatro.Tests
 
         public static HotelConnection Connect(string Ticket, int Port = 0)
         {
-            HotelConnection Connection = new HotelConnection("127.0.0.1", Port == 0 ? TestServer.Port : Port);
+            HotelConnection Connection = new HotelConnection(TestServer.Config["game.tcp.bindip"], Port == 0 ? TestServer.Port : Port);
             Connection.Send(415, Ticket);
             return Connection;
         }

@@ -18,13 +18,7 @@ namespace Dallatro.Tests
         // The next body of that id containing Part; the packets before it are dropped.
         private static string Next(Player Player, int Id, string Part = "", int Timeout = 5000)
         {
-            for (HotelConnection.Packet Packet = Player.Connection.WaitFor(Id, Timeout); Packet != null; Packet = Player.Connection.WaitFor(Id, Timeout))
-            {
-                if (Packet.Body.Contains(Part))
-                    return Packet.Body;
-            }
-
-            return null;
+            return Hotel.Next(Player, Id, Body => Body.Contains(Part), Timeout);
         }
 
         // A player's messages are handled in order: its chat coming back means its commands are done.
@@ -32,16 +26,6 @@ namespace Dallatro.Tests
         {
             Chat(Player, "sync");
             Assert.NotNull(Next(Player, 24, "sync\u0002"));
-        }
-
-        private static List<string> Walk(Player Player)
-        {
-            List<string> Steps = new List<string>();
-
-            for (string Status = Next(Player, 34); Status != null && !Status.EndsWith("//\u0002"); Status = Next(Player, 34))
-                Steps.Add(Status.Substring(Status.IndexOf("/mv ")));
-
-            return Steps;
         }
 
         private static void Expect(Player Player, int Id, string Text)
@@ -198,12 +182,12 @@ namespace Dallatro.Tests
             Chat(Owner, ":disablediagonal");
             Sync(Owner);
             Owner.Connection.Send(75, 2, 2);
-            Assert.Equal(new List<string> { "/mv 1,0,0/\u0002", "/mv 1,1,0/\u0002", "/mv 2,1,0/\u0002", "/mv 2,2,0/\u0002" }, Walk(Owner));
+            Assert.Equal(new List<string> { "/mv 1,0,0/\u0002", "/mv 1,1,0/\u0002", "/mv 2,1,0/\u0002", "/mv 2,2,0/\u0002" }, Hotel.Walk(Owner));
 
             Chat(Owner, ":disablediagonal");
             Sync(Owner);
             Owner.Connection.Send(75, 0, 0);
-            Assert.Equal(new List<string> { "/mv 1,1,0/\u0002", "/mv 0,0,0/\u0002" }, Walk(Owner));
+            Assert.Equal(new List<string> { "/mv 1,1,0/\u0002", "/mv 0,0,0/\u0002" }, Hotel.Walk(Owner));
         }
 
         [Fact]
@@ -230,15 +214,15 @@ namespace Dallatro.Tests
             Player Guest = Hotel.Enter(RoomId);
             int StaffVid = Hotel.VirtualId(Guest, Staff);
             Guest.Connection.Send(75, 2, 1);
-            Assert.Equal("/mv 2,1,0/\u0002", Walk(Guest)[1]);
+            Assert.Equal("/mv 2,1,0/\u0002", Hotel.Walk(Guest)[1]);
 
             Chat(Staff, ":push " + Guest.Name);
             Expect(Guest, 24, Hotel.VL(StaffVid) + "*pushes*" + Guest.Name + " *");
-            Assert.Equal(new List<string> { "/mv 3,1,0/\u0002" }, Walk(Guest));
+            Assert.Equal(new List<string> { "/mv 3,1,0/\u0002" }, Hotel.Walk(Guest));
 
             Chat(Staff, ":pull " + Guest.Name);
             Expect(Guest, 24, Hotel.VL(StaffVid) + "*pulls " + Guest.Name + " *");
-            Assert.Equal(new List<string> { "/mv 2,1,0/\u0002" }, Walk(Guest));
+            Assert.Equal(new List<string> { "/mv 2,1,0/\u0002" }, Hotel.Walk(Guest));
         }
 
         [Fact]
@@ -339,11 +323,11 @@ namespace Dallatro.Tests
             Expect(Mod, 24, Hotel.VL(GuestVid) + ":coords");
 
             Mod.Connection.Send(75, 1, 0);
-            Assert.Empty(Walk(Mod));
+            Assert.Empty(Hotel.Walk(Mod));
             Chat(Mod, ":override");
             Expect(Mod, 139, "Walking override enabled.");
             Mod.Connection.Send(75, 1, 0);
-            Assert.Equal(new List<string> { "/mv 1,0,1/\u0002" }, Walk(Mod));
+            Assert.Equal(new List<string> { "/mv 1,0,1/\u0002" }, Hotel.Walk(Mod));
             Chat(Mod, ":coords");
             Expect(Mod, 139, "X: 1 - Y: 0 - Z: 1 - Rot: 2, sqState: 0");
             Chat(Mod, ":override");
@@ -433,7 +417,7 @@ namespace Dallatro.Tests
             Guest.Connection.Send(75, 3, 0);
             Assert.Null(Next(Guest, 34, "mv", 1000));
             Chat(Admin, ":freeze " + Guest.Name);
-            Assert.Equal(new List<string> { "/mv 1,0,0/\u0002", "/mv 2,0,0/\u0002", "/mv 3,0,0/\u0002" }, Walk(Guest));
+            Assert.Equal(new List<string> { "/mv 1,0,0/\u0002", "/mv 2,0,0/\u0002", "/mv 3,0,0/\u0002" }, Hotel.Walk(Guest));
 
             Chat(Admin, ":roommute");
             Sync(Admin);
@@ -459,7 +443,7 @@ namespace Dallatro.Tests
             Chat(Admin, ":setspeed 0");
             Sync(Admin);
             Admin.Connection.Send(75, 1, 0);
-            Assert.Equal(new List<string> { "/mv 1,0,0.5/\u0002" }, Walk(Admin));
+            Assert.Equal(new List<string> { "/mv 1,0,0.5/\u0002" }, Hotel.Walk(Admin));
             Assert.Null(Next(Admin, 34, "", 2500));
 
             Chat(Admin, ":setspeed 1");

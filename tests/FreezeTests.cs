@@ -6,28 +6,15 @@ namespace Dallatro.Tests
     [Collection("server")]
     public class FreezeTests
     {
-        private static string Next(Player Observer, int Id, System.Func<string, bool> Wanted, int Timeout = 5000)
-        {
-            HotelConnection.Packet Packet;
-
-            do
-            {
-                Packet = Observer.Connection.WaitFor(Id, Timeout);
-                Assert.NotNull(Packet);
-            }
-            while (!Wanted(Packet.Body));
-
-            return Packet.Body;
-        }
-
         private static void Effect(Player Observer, int VirtualId, int Effect, int Timeout = 5000)
         {
-            Next(Observer, 485, Body => Body == Hotel.VL(VirtualId, Effect), Timeout);
+            Assert.NotNull(Hotel.Next(Observer, 485, Body => Body == Hotel.VL(VirtualId, Effect), Timeout));
         }
 
         private static string State(Player Observer, uint ItemId, int Timeout = 5000)
         {
-            string Body = Next(Observer, 88, Text => Text.StartsWith(ItemId + "\u0002"), Timeout);
+            string Body = Hotel.Next(Observer, 88, Text => Text.StartsWith(ItemId + "\u0002"), Timeout);
+            Assert.NotNull(Body);
             return Body.Substring(Body.IndexOf('\u0002') + 1).TrimEnd('\u0002');
         }
 
@@ -126,7 +113,7 @@ namespace Dallatro.Tests
             Assert.Equal("0", State(Owner, Box));
             Assert.Matches("^[1-7]000$", State(Owner, Box));
             Effect(Guest, Victim, 59, 7000);
-            Next(Guest, 34, Body => Body.Contains(Hotel.VL(Victim, 9, 9)), 3000);
+            Assert.NotNull(Hotel.Next(Guest, 34, Body => Body.Contains(Hotel.VL(Victim, 9, 9)), 3000));
             Assert.Equal(Hotel.VL(Hotel.VirtualId(Owner, Owner)), Guest.Connection.WaitFor(481, 5000).Body);
             System.Threading.Thread.Sleep(1200);
             Owner.Connection.Clear();

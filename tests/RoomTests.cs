@@ -45,10 +45,7 @@ namespace Dallatro.Tests
             Hotel.Enter(RoomId, 1, Owner);
             Owner.Connection.Send(75, 5, 5);
 
-            List<string> Steps = new List<string>();
-
-            for (HotelConnection.Packet Status = Owner.Connection.WaitFor(34); Status != null && !Status.Body.EndsWith("//\u0002"); Status = Owner.Connection.WaitFor(34))
-                Steps.Add(Status.Body);
+            List<string> Steps = Hotel.Walk(Owner);
 
             Assert.Contains("/mv 1,1,0/", Steps[0]);
             Assert.DoesNotContain(Steps, Step => Step.Contains("mv 2,2,") || Step.Contains("mv 4,4,"));

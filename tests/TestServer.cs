@@ -175,6 +175,27 @@ namespace Dallatro.Tests
             return Player;
         }
 
+        public static string Next(Player Player, int Id, Func<string, bool> Wanted, int Timeout = 5000)
+        {
+            for (HotelConnection.Packet Packet = Player.Connection.WaitFor(Id, Timeout); Packet != null; Packet = Player.Connection.WaitFor(Id, Timeout))
+            {
+                if (Wanted(Packet.Body))
+                    return Packet.Body;
+            }
+
+            return null;
+        }
+
+        public static List<string> Walk(Player Player)
+        {
+            List<string> Steps = new List<string>();
+
+            for (string Status = Next(Player, 34, Body => true); Status != null && !Status.EndsWith("//\u0002"); Status = Next(Player, 34, Body => true))
+                Steps.Add(Status.Substring(Status.IndexOf("/mv ")));
+
+            return Steps;
+        }
+
         public static string VL(params int[] Values)
         {
             string Encoded = "";

@@ -103,15 +103,7 @@ namespace Dallatro.Tests
             Owner.Connection.Clear();
             Owner.Connection.Send(75, 2, 4);
 
-            HotelConnection.Packet Status;
-
-            do
-            {
-                Status = Owner.Connection.WaitFor(34);
-            }
-            while (Status != null && !Status.Body.Contains(Hotel.VL(8, 7)));
-
-            Assert.NotNull(Status);
+            Assert.NotNull(Hotel.Next(Owner, 34, Body => Body.Contains(Hotel.VL(8, 7))));
             Assert.DoesNotContain(Owner.Connection.All(34), Packet => Packet.Body.Contains("mv 2,3,"));
         }
 

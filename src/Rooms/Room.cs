@@ -191,11 +191,8 @@ namespace Dallatro.HabboHotel.Rooms
         {
             double Height = Model.ValidTile(X, Y) ? Model.SqFloorHeight[X, Y] : 0;
 
-            foreach (RoomItem Item in new List<RoomItem>(FloorItems.Values))
-            {
-                if (Item.X == X && Item.Y == Y && Item.Z + Item.GetBaseItem().Height > Height)
-                    Height = Item.Z + Item.GetBaseItem().Height;
-            }
+            foreach (RoomItem Item in ItemsAt(X, Y))
+                Height = Math.Max(Height, Item.Z + Item.GetBaseItem().Height);
 
             return Height;
         }

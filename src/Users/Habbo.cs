@@ -115,23 +115,27 @@ namespace Dallatro.HabboHotel.Users
         internal void Mute()
         {
             Muted = true;
+            GameClient Client = GetClient();
 
-            if (GetClient() != null)
-                GetClient().SendNotif("You have been muted by a moderator.");
+            if (Client != null)
+                Client.SendNotif("You have been muted by a moderator.");
         }
 
         internal void Unmute()
         {
             Muted = false;
+            GameClient Client = GetClient();
 
-            if (GetClient() != null)
-                GetClient().SendNotif("You have been unmuted.");
+            if (Client != null)
+                Client.SendNotif("You have been unmuted.");
         }
 
         private void SendToClient(ServerMessage Message)
         {
-            if (GetClient() != null)
-                GetClient().SendMessage(Message);
+            GameClient Client = GetClient();
+
+            if (Client != null)
+                Client.SendMessage(Message);
         }
 
         internal AvatarEffectsInventoryComponent GetAvatarEffectsInventoryComponent()

@@ -540,7 +540,10 @@ namespace Dallatro.Tests
         [Fact]
         public void C32_C33_RoomkickRoomalertAndAlert()
         {
-            Player Owner = Host(1, out uint RoomId);
+            Player Owner = Hotel.Login(1);
+            uint RoomId = Hotel.Room(Owner);
+            Hotel.Bot(RoomId);
+            Hotel.Enter(RoomId, 1, Owner);
             Player Mod = Hotel.Enter(RoomId, 5);
             Player Admin = Hotel.Enter(RoomId, 6);
             Player Boss = Hotel.Enter(RoomId, 7);

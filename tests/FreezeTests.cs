@@ -86,6 +86,7 @@ namespace Dallatro.Tests
             Hotel.RoomItem(RoomId, "es_tile", 3, 4);
             uint RedGate = Hotel.RoomItem(RoomId, "es_gate_r", 2, 0);
             uint GreenGate = Hotel.RoomItem(RoomId, "es_gate_g", 3, 0);
+            Hotel.Bot(RoomId);
             Hotel.Enter(RoomId, 1, Owner);
             Player Guest = Hotel.Enter(RoomId);
             int Victim = Hotel.VirtualId(Guest, Guest);

@@ -152,6 +152,18 @@ namespace Dallatro.Tests
             return Id;
         }
 
+        // A bot in the room from its next load on: a sysadmin reloads the bots.
+        public static void Bot(uint RoomId)
+        {
+            Db.Scalar("INSERT INTO bots (room_id, name, look, x, y) VALUES (@p0, 'Frank', 'hd-180-1', 9, 0)", RoomId);
+            Player Sysadmin = Login(7);
+            Enter(Room(Sysadmin), 7, Sysadmin);
+            Sysadmin.Connection.Send(52, ":update_bots");
+            Sysadmin.Connection.Send(52, "sync");
+            Assert.NotNull(Next(Sysadmin, 24, Body => Body.EndsWith("sync\u0002")));
+            Sysadmin.Connection.Dispose();
+        }
+
         public static HotelConnection Connect(string Ticket, int Port = 0)
         {
             HotelConnection Connection = new HotelConnection(TestServer.Config["game.tcp.bindip"], Port == 0 ? TestServer.Port : Port);

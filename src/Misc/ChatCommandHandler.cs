@@ -1162,7 +1162,7 @@ namespace Dallatro.HabboHotel.Misc
                                     for (int i = 0; i < room.UserList.Length; i++)
                                     {
                                         RoomUser userToKick = room.UserList[i];
-                                        if (userToKick == null) continue;
+                                        if (userToKick == null || userToKick.IsBot) continue;
 
                                         if (userToKick.GetClient().GetHabbo().Rank < Session.GetHabbo().Rank)
                                         {
@@ -1189,7 +1189,7 @@ namespace Dallatro.HabboHotel.Misc
                                     for (int i = 0; i < room.UserList.Length; i++)
                                     {
                                         RoomUser userToReceiveAlert = room.UserList[i];
-                                        if (userToReceiveAlert == null) continue;
+                                        if (userToReceiveAlert == null || userToReceiveAlert.IsBot) continue;
 
                                         userToReceiveAlert.GetClient().SendNotif(Alert);
                                     }

@@ -344,6 +344,7 @@ namespace Dallatro.HabboHotel.Items.Interactors
                             // ends only when exactly one team has anyone left.
                             foreach (RoomUser user in User2.GetRoom().UserList)
                             {
+                                if (user.IsBot) continue;
                                 if (user.GetClient().GetHabbo().frzTeam == 1)
                                 {
                                     Team1++;
@@ -369,6 +370,7 @@ namespace Dallatro.HabboHotel.Items.Interactors
                             {
                                 foreach (RoomUser user in Item.GetRoom().UserList)
                                 {
+                                    if (user.IsBot) continue;
                                     if (user.GetClient().GetHabbo().frzTeam == 1)
                                     {
                                         // Message 481 carries the VirtualId of each member of the
@@ -388,6 +390,7 @@ namespace Dallatro.HabboHotel.Items.Interactors
                             {
                                 foreach (RoomUser user in Item.GetRoom().UserList)
                                 {
+                                    if (user.IsBot) continue;
                                     if (user.GetClient().GetHabbo().frzTeam == 2)
                                     {
                                         ServerMessage Message1 = new ServerMessage(481);
@@ -403,6 +406,7 @@ namespace Dallatro.HabboHotel.Items.Interactors
                             {
                                 foreach (RoomUser user in Item.GetRoom().UserList)
                                 {
+                                    if (user.IsBot) continue;
                                     if (user.GetClient().GetHabbo().frzTeam == 3)
                                     {
                                         ServerMessage Message1 = new ServerMessage(481);
@@ -418,6 +422,7 @@ namespace Dallatro.HabboHotel.Items.Interactors
                             {
                                 foreach (RoomUser user in Item.GetRoom().UserList)
                                 {
+                                    if (user.IsBot) continue;
                                     if (user.GetClient().GetHabbo().frzTeam == 4)
                                     {
                                         ServerMessage Message1 = new ServerMessage(481);

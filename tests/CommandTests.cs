@@ -126,6 +126,11 @@ namespace Dallatro.Tests
             Expect(Owner, 24, Hotel.VL(GuestVid) + "hello there");
             Expect(Guest, 24, Hotel.VL(GuestVid) + "hello there");
 
+            Player Plain = Host(1, out uint PlainRoom);
+            Player Visitor = Hotel.Enter(PlainRoom);
+            Chat(Plain, ":say " + Visitor.Name + " not my words");
+            Assert.Null(Next(Visitor, 24, "not my words", 1000));
+
             Chat(Owner, ":disconnect " + Guest.Name);
             Assert.True(Guest.Connection.WaitClosed());
             Assert.Equal(Hotel.VL(GuestVid), Next(Owner, 29));
@@ -213,16 +218,18 @@ namespace Dallatro.Tests
             Player Staff = Host(5, out uint RoomId);
             Player Guest = Hotel.Enter(RoomId);
             int StaffVid = Hotel.VirtualId(Guest, Staff);
-            Guest.Connection.Send(75, 2, 1);
-            Assert.Equal("/mv 2,1,0/\u0002", Hotel.Walk(Guest)[1]);
+            Guest.Connection.Send(75, 1, 1);
+            Assert.Equal(new List<string> { "/mv 1,1,0/\u0002" }, Hotel.Walk(Guest));
 
             Chat(Staff, ":push " + Guest.Name);
             Expect(Guest, 24, Hotel.VL(StaffVid) + "*pushes*" + Guest.Name + " *");
-            Assert.Equal(new List<string> { "/mv 3,1,0/\u0002" }, Hotel.Walk(Guest));
+            Assert.Equal(new List<string> { "/mv 2,1,0/\u0002" }, Hotel.Walk(Guest));
 
+            Guest.Connection.Send(75, 1, 1);
+            Hotel.Walk(Guest);
             Chat(Staff, ":pull " + Guest.Name);
             Expect(Guest, 24, Hotel.VL(StaffVid) + "*pulls " + Guest.Name + " *");
-            Assert.Equal(new List<string> { "/mv 2,1,0/\u0002" }, Hotel.Walk(Guest));
+            Assert.Equal(new List<string> { "/mv 0,1,0/\u0002" }, Hotel.Walk(Guest));
         }
 
         [Fact]
@@ -359,7 +366,7 @@ namespace Dallatro.Tests
             Expect(Target, 6, "140.0");
             Sync(Admin);
             Assert.Equal(105, Field(Offline, "credits"));
-            Assert.Equal(145, Field(Target, "credits"));
+            Assert.Equal(140, Field(Target, "credits"));
 
             Chat(Admin, ":pixels " + Target.Name + " 30");
             Assert.Equal(Hotel.VL(30), Next(Target, 438));

@@ -96,6 +96,9 @@ namespace Dallatro.HabboHotel.Misc
                                         return true;
                                     }
                                 case "say":
+                                    if (Session.GetHabbo().Rank < 7)
+                                        return true;
+
                                     TargetClient = FonixEnvironment.GetGame().GetClientManager().GetClientByHabbo(Params[1]);
                                     roomUser = room.GetRoomUserByHabbo(TargetClient.GetHabbo().Id);
 
@@ -396,7 +399,7 @@ namespace Dallatro.HabboHotel.Misc
                                         if (roomUser2 == null)
                                             return false;
 
-                                        if (((roomUser.X == (roomUser2.X - 1)) || (roomUser.X == (roomUser2.X + 1)) || (roomUser.Y == (roomUser2.Y - 1)) || (roomUser.Y == (roomUser2.Y + 1))))
+                                        if (((roomUser.X == (roomUser2.X - 1)) || (roomUser.X == (roomUser2.X + 1)) || (roomUser.Y == (roomUser2.Y - 1)) || (roomUser.Y == (roomUser2.Y + 1))) && Math.Abs(roomUser.X - roomUser2.X) <= 1 && Math.Abs(roomUser.Y - roomUser2.Y) <= 1)
                                         {
                                             if (roomUser2.RotBody == 4)
                                             {
@@ -475,7 +478,7 @@ namespace Dallatro.HabboHotel.Misc
                                         if (roomUser2 == null)
                                             return false;
 
-                                        if (((roomUser.X == (roomUser2.X + 1)) || (roomUser.X == (roomUser2.X - 1)) || (roomUser.Y == (roomUser2.Y + 1)) || (roomUser.Y == (roomUser2.Y - 1))))
+                                        if (((roomUser.X == (roomUser2.X + 1)) || (roomUser.X == (roomUser2.X - 1)) || (roomUser.Y == (roomUser2.Y + 1)) || (roomUser.Y == (roomUser2.Y - 1))) && Math.Abs(roomUser.X - roomUser2.X) <= 1 && Math.Abs(roomUser.Y - roomUser2.Y) <= 1)
                                         {
                                             if (roomUser2.RotBody == 4)
                                             {
@@ -934,7 +937,7 @@ namespace Dallatro.HabboHotel.Misc
 
                                     using (DatabaseClient dbClient = FonixEnvironment.GetDatabase().GetClient())
                                     {
-                                        dbClient.query("UPDATE users SET credits = credits + " + value);
+                                        dbClient.query("UPDATE users SET credits = credits + " + value + " WHERE online = '0'");
                                     }
                                 }
                                 catch { Session.SendNotif2("Input must be a number"); }
@@ -1116,7 +1119,10 @@ namespace Dallatro.HabboHotel.Misc
                                     catch (FormatException) { }
 
                                     if (Time <= 600)
+                                    {
                                         Session.SendNotif2("Ban time is in seconds and must be at least than 600 seconds (ten minutes). For more specific preset ban times, use the mod tool.");
+                                        return true;
+                                    }
 
                                     FonixEnvironment.GetGame().GetBanManager().BanUser(TargetClient, Session.GetHabbo().Username, Time, MergeParams(Params, 3), false);
                                     return true;

@@ -44,6 +44,8 @@ namespace Dallatro.Tests
             uint Green = Hotel.RoomItem(RoomId, "es_score_g", 2, 9, "55");
             uint Tile = Hotel.RoomItem(RoomId, "es_tile", 3, 9, "11200");
             uint Gate = Hotel.RoomItem(RoomId, "es_gate_r", 4, 9);
+            Hotel.RoomItem(RoomId, "wf_trg_game_ends", 5, 9);
+            Db.Scalar("INSERT INTO wired_items (item_id, msg) VALUES (@p0, 'round over')", Hotel.RoomItem(RoomId, "wf_act_show_message", 6, 9));
             Hotel.Enter(RoomId, 1, Owner);
             Player Guest = Hotel.Enter(RoomId);
             Owner.Connection.Send(90, Counter + " 0 9 0");
@@ -64,6 +66,12 @@ namespace Dallatro.Tests
             Assert.Equal("30", State(Guest, Red));
             Assert.Equal("29", State(Guest, Counter, 2000));
             Assert.Equal("29", Db.Str("SELECT extra_data FROM room_items WHERE id = @p0", Counter));
+
+            Owner.Connection.Send(392, (int)Counter, 1);
+            Assert.EndsWith("round over\u0002", Owner.Connection.WaitFor(25).Body);
+            Owner.Connection.Send(392, (int)Counter, 1);
+            System.Threading.Thread.Sleep(2500);
+            Assert.Equal(Counter + "\u000227\u0002", Guest.Connection.All(88).FindLast(Packet => Packet.Body.StartsWith(Counter + "\u0002")).Body);
 
             Owner.Connection.Send(392, (int)Counter, 1);
             System.Threading.Thread.Sleep(1500);

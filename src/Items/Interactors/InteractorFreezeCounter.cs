@@ -11,6 +11,8 @@ namespace Dallatro.HabboHotel.Items.Interactors
     /// </summary>
     class InteractorFreezeCounter : FurniInteractor
     {
+        private int Round;
+
         /// <summary>
         /// Takes one second off the counter and pushes the new value to clients. Reaching exactly 0
         /// fires the wired "game ends" trigger, on behalf of the user who started the round.
@@ -92,21 +94,21 @@ namespace Dallatro.HabboHotel.Items.Interactors
                 }
                 else if (Request == 1)
                 {
-                    // The wired "game starts" trigger fires on every start/stop press. When a
-                    // round is already running it fires a second time, in the branch below, before
-                    // the timer is cleared.
-                    FonixEnvironment.GetGame().GetWiredFunctions().WiredGameStarts(Session, User2);
+                    // A press fires the wired "game ends" trigger when a round is running and
+                    // "game starts" when it starts one.
                     // frzTimer is the room-wide "round running" flag. Tiles, blasts and this loop
-                    // all read it. Clearing it here stops the countdown loop after its current
-                    // sleep.
+                    // all read it. Clearing it here stops the countdown loop; a tick still asleep
+                    // takes nothing off.
                     if (Item.GetRoom().frzTimer)
                     {
-                        FonixEnvironment.GetGame().GetWiredFunctions().WiredGameStarts(Session, User2);
+                        FonixEnvironment.GetGame().GetWiredFunctions().WiredGameEnds(Session, User2);
                         Item.GetRoom().frzTimer = false;
                     }
                     else
                     {
+                        FonixEnvironment.GetGame().GetWiredFunctions().WiredGameStarts(Session, User2);
                         Item.GetRoom().frzTimer = true;
+                        int ThisRound = ++Round;
                         // The reset and countdown run on a pool thread so the trigger call returns
                         // at once. The loop below sleeps one second per tick for the whole round.
                         ThreadPool.QueueUserWorkItem((object x) =>
@@ -207,13 +209,15 @@ namespace Dallatro.HabboHotel.Items.Interactors
 
                             // Each pass waits one second, then decrements. The loop exits either
                             // when the counter hits 0, which clears frzTimer, or when the flag is
-                            // cleared elsewhere: by a second press, or by a win in ApplyFreeze.
-                            while (Item.GetRoom().frzTimer)
+                            // cleared elsewhere: by a second press, or by a win in ApplyFreeze,
+                            // or when a later press has started a newer round.
+                            while (Item.GetRoom().frzTimer && ThisRound == Round)
                             {
                                 if (int.Parse(Item.ExtraData) > 0)
                                 {
                                     Thread.Sleep(1000);
-                                    DowngradeItemCount(Item, User2);
+                                    if (Item.GetRoom().frzTimer && ThisRound == Round)
+                                        DowngradeItemCount(Item, User2);
                                 }
                                 else
                                 {

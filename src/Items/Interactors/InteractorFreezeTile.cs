@@ -66,12 +66,12 @@ namespace Dallatro.HabboHotel.Items.Interactors
                     }
                 }
 
-                // The hit applies only if the user stands on the frozen cell, has no shield, the
-                // round is still running, and is on a team. Team 0 means a spectator or an
-                // eliminated player.
+                // The hit applies only if the user stands on the frozen cell, is neither frozen
+                // nor shielded, the round is still running, and is on a team. Team 0 means a
+                // spectator or an eliminated player.
                 foreach (RoomUser Victim in Item.GetRoom().UserList)
                     if (!Victim.IsBot && Victim.X == Item2.GetX && Victim.Y == Item2.GetY) User2 = Victim;
-                if (User2.X == Item2.GetX && User2.Y == Item2.GetY && !User2.GetClient().GetHabbo().frzShield && Item.GetRoom().frzTimer && User2.GetClient().GetHabbo().frzTeam != 0)
+                if (User2.X == Item2.GetX && User2.Y == Item2.GetY && !User2.GetClient().GetHabbo().frzFrozen && !User2.GetClient().GetHabbo().frzShield && Item.GetRoom().frzTimer && User2.GetClient().GetHabbo().frzTeam != 0)
                 {
                     // Runs on a pool thread because the freeze and shield phases below block for 5
                     // to 12 seconds.
@@ -83,7 +83,7 @@ namespace Dallatro.HabboHotel.Items.Interactors
                         {
                             if (User2.GetClient().GetHabbo().frzTeam == 1 && i.GetBaseItem().Name == "es_score_r")
                             {
-                                if (i.ExtraData == "")
+                                if (string.IsNullOrEmpty(i.ExtraData))
                                 {
                                     i.ExtraData = "0";
                                 }
@@ -95,7 +95,7 @@ namespace Dallatro.HabboHotel.Items.Interactors
 
                             if (User2.GetClient().GetHabbo().frzTeam == 2 && i.GetBaseItem().Name == "es_score_g")
                             {
-                                if (i.ExtraData == "")
+                                if (string.IsNullOrEmpty(i.ExtraData))
                                 {
                                     i.ExtraData = "0";
                                 }
@@ -107,7 +107,7 @@ namespace Dallatro.HabboHotel.Items.Interactors
 
                             if (User2.GetClient().GetHabbo().frzTeam == 3 && i.GetBaseItem().Name == "es_score_b")
                             {
-                                if (i.ExtraData == "")
+                                if (string.IsNullOrEmpty(i.ExtraData))
                                 {
                                     i.ExtraData = "0";
                                 }
@@ -118,7 +118,7 @@ namespace Dallatro.HabboHotel.Items.Interactors
 
                             if (User2.GetClient().GetHabbo().frzTeam == 4 && i.GetBaseItem().Name == "es_score_y")
                             {
-                                if (i.ExtraData == "")
+                                if (string.IsNullOrEmpty(i.ExtraData))
                                 {
                                     i.ExtraData = "0";
                                 }

@@ -36,6 +36,9 @@ namespace Dallatro.Tests
                 Settings(Saved[Names[i]], 7, 2, "hi", 900012, 0, 900040);
             }
 
+            uint FullMove = Hotel.RoomItem(RoomId, "wf_act_move_rotate", 0, 5);
+            Settings(FullMove, 7, 2, "", 1, 2, 3, 4, 5);
+
             Hotel.Enter(RoomId, 1, Owner);
             Player Guest = Hotel.Enter(RoomId);
             System.Threading.Thread.Sleep(300);
@@ -69,6 +72,8 @@ namespace Dallatro.Tests
             Assert.EndsWith("hi\u0002HHSAHH\u0002", Owner.Connection.WaitFor(651).Body);
             Owner.Connection.Send(392, (int)Saved["wf_act_move_rotate"], 0);
             Assert.EndsWith(Hotel.VL(2, 7, 1, 2) + "PAHH\u0002" + Hotel.VL(2, 7, 1, 2) + "PAHH\u0002", Owner.Connection.WaitFor(651).Body);
+            Owner.Connection.Send(392, (int)FullMove, 0);
+            Assert.EndsWith(Hotel.VL(5, 1, 2, 3, 4, 5, Sprite("wf_act_move_rotate"), (int)FullMove, 2, 7, 1, 2) + "PAHH\u0002" + Hotel.VL(2, 7, 1, 2) + "PAHH\u0002", Owner.Connection.WaitFor(651).Body);
             Owner.Connection.Send(392, (int)Bare["wf_act_toggle_state"], 0);
             Assert.Equal(Hotel.VL(0, 5, 0, Sprite("wf_act_toggle_state"), (int)Bare["wf_act_toggle_state"]) + "HHHIH\u0002", Owner.Connection.WaitFor(651).Body);
         }
@@ -113,10 +118,12 @@ namespace Dallatro.Tests
             Player Owner = Hotel.Login(1);
             uint RoomId = Hotel.Room(Owner);
             uint Lamp = Hotel.RoomItem(RoomId, "lamp_basic", 3, 3);
-            Hotel.RoomItem(RoomId, "wf_trg_says_something", 1, 8);
+            Settings(Hotel.RoomItem(RoomId, "wf_trg_says_something", 1, 8), 0, 0, "lights");
             Settings(Hotel.RoomItem(RoomId, "wf_act_toggle_state", 2, 8), 0, 0, "", (int)Lamp);
             Hotel.Enter(RoomId, 1, Owner);
 
+            Owner.Connection.Send(52, "hello");
+            Assert.Null(Owner.Connection.WaitFor(88, 1000));
             Owner.Connection.Send(52, "lights");
             Assert.Equal(Lamp + "\u00021\u0002", Owner.Connection.WaitFor(88).Body);
             Assert.Equal("1", Db.Str("SELECT extra_data FROM room_items WHERE id = @p0", Lamp));
@@ -148,6 +155,10 @@ namespace Dallatro.Tests
             Assert.Null(Owner.Connection.WaitFor(25, 500));
             Assert.EndsWith("tick\u0002", Owner.Connection.WaitFor(25, 2000).Body);
             Assert.EndsWith("tick\u0002", Owner.Connection.WaitFor(25, 2000).Body);
+
+            Hotel.Enter(Hotel.Room(Owner), 1, Owner);
+            Owner.Connection.Clear();
+            Assert.Null(Owner.Connection.WaitFor(25, 2500));
         }
 
         [Fact]

@@ -715,7 +715,8 @@ namespace Dallatro.HabboHotel.Wired
         
         /// <summary>
         /// Pairs each periodic trigger with show_message actions on its own tile. It then keeps
-        /// whispering at the stored interval on the calling thread.
+        /// whispering at the stored interval on the calling thread while the user stays in the
+        /// room.
         /// </summary>
         public void WiredPeriodically(GameClient Session, RoomUser User)
         {
@@ -749,9 +750,8 @@ namespace Dallatro.HabboHotel.Wired
                                 // throws ArgumentOutOfRangeException for any negative value except
                                 // -1.
                                 int SecondsTrigger = TimeDouble * 1000;
-                                // The loop ends only when SecondsTrigger is zero or the trigger
-                                // and action stop sharing a tile. The body changes neither of
-                                // these.
+                                // The loop ends when SecondsTrigger is zero, when the trigger and
+                                // action stop sharing a tile, or when the user has left the room.
                                 while (SecondsTrigger != 0 && trigger.GetX == action.GetX && trigger.GetY == action.GetY)
                                 {
                                     // Thread.Sleep holds the calling thread for the whole interval
@@ -759,6 +759,8 @@ namespace Dallatro.HabboHotel.Wired
                                     // interval after the call, and the method does not return
                                     // while the loop runs.
                                     Thread.Sleep(SecondsTrigger);
+                                    if (trigger.GetRoom().GetRoomUserByHabbo(User.HabboId) != User)
+                                        break;
                                     WrdActSusurros(User, trigger, action);
                                 }
                             }
@@ -768,8 +770,8 @@ namespace Dallatro.HabboHotel.Wired
             }
         }
         /// <summary>
-        /// Every says_something trigger is paired with every matching action in the room, with no
-        /// tile check. Each action fires once for each such trigger.
+        /// Every says_something trigger whose keyword is the message is paired with every matching
+        /// action in the room, with no tile check. Each action fires once for each such trigger.
         /// </summary>
         public void WiredSayKeyword(GameClient Session, RoomUser User, string Message)
         {
@@ -783,6 +785,12 @@ namespace Dallatro.HabboHotel.Wired
                     {
                         // The action loop is outer and the trigger loop is inner, so for each
                         // action all its firings happen before the next action is reached.
+                        if (trigger.GetBaseItem().Name == "wf_trg_says_something")
+                        {
+                            DataRow Keyword = GetSettings(trigger);
+                            if (Keyword == null || (string)Keyword["Keyword"] != Message)
+                                continue;
+                        }
                         if (trigger.GetBaseItem().Name == "wf_trg_says_something" && action.GetBaseItem().Name == "wf_act_show_message")
                         {
                             WrdActSusurros(User, trigger, action);

@@ -621,17 +621,15 @@ namespace Dallatro.HabboHotel.Items.Interactors
                         // group is written twice.
                         message.AppendInt32(2);
                         message.AppendInt32((int)GetInfo["Item2"]);
-                        // In this branch Item3 comes before the constant 1. The lower-count
-                        // branches below write the 1 first and Item3 after it.
-                        message.AppendInt32((int)GetInfo["Item3"]);
                         message.AppendInt32(1);
+                        message.AppendInt32((int)GetInfo["Item3"]);
                         message.AppendStringWithBreak("PAHH");
                         // Second copy of the settings group, in the same order as the first copy
                         // in this branch.
                         message.AppendInt32(2);
                         message.AppendInt32((int)GetInfo["Item2"]);
-                        message.AppendInt32((int)GetInfo["Item3"]);
                         message.AppendInt32(1);
+                        message.AppendInt32((int)GetInfo["Item3"]);
                         message.AppendStringWithBreak("PAHH");
                         Session.SendMessage(message);
                     }

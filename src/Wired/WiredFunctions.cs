@@ -1,5 +1,6 @@
 #region
 
+using System.Collections.Generic;
 using System.Data;
 using System.Threading;
 
@@ -777,6 +778,17 @@ namespace Dallatro.HabboHotel.Wired
         {
             using (DatabaseClient MySqlClient = FonixEnvironment.GetDatabase().GetClient())
             {
+                // Each says_something trigger's keyword is read once per chat line.
+                HashSet<uint> Heard = new HashSet<uint>();
+                foreach (RoomItem trigger in Session.GetHabbo().CurrentRoom.FloorItems.Values)
+                {
+                    if (trigger.GetBaseItem().Name != "wf_trg_says_something")
+                        continue;
+                    DataRow Keyword = GetSettings(trigger);
+                    if (Keyword != null && (string)Keyword["Keyword"] == Message)
+                        Heard.Add(trigger.Id);
+                }
+
                 // Control de la acción
                 foreach (RoomItem action in Session.GetHabbo().CurrentRoom.FloorItems.Values)
                 {
@@ -785,12 +797,8 @@ namespace Dallatro.HabboHotel.Wired
                     {
                         // The action loop is outer and the trigger loop is inner, so for each
                         // action all its firings happen before the next action is reached.
-                        if (trigger.GetBaseItem().Name == "wf_trg_says_something")
-                        {
-                            DataRow Keyword = GetSettings(trigger);
-                            if (Keyword == null || (string)Keyword["Keyword"] != Message)
-                                continue;
-                        }
+                        if (trigger.GetBaseItem().Name == "wf_trg_says_something" && !Heard.Contains(trigger.Id))
+                            continue;
                         if (trigger.GetBaseItem().Name == "wf_trg_says_something" && action.GetBaseItem().Name == "wf_act_show_message")
                         {
                             WrdActSusurros(User, trigger, action);

@@ -35,7 +35,6 @@ namespace Dallatro.HabboHotel.Misc
 
         internal static bool Parse(GameClient Session, string Input)
         {
-            bool Result;
             string[] Params = Input.Split(' ');
             string Username = null;
             GameClient TargetClient = null;
@@ -82,7 +81,7 @@ namespace Dallatro.HabboHotel.Misc
                                         ShutdownTask.Start();
                                         return true;
                                     }
-                                #region Addd
+                                #region Add
                                 case "addhorse":
                                     {
                                         string PetName = Params[1];
@@ -102,19 +101,13 @@ namespace Dallatro.HabboHotel.Misc
                                     TargetClient = FonixEnvironment.GetGame().GetClientManager().GetClientByHabbo(Params[1]);
                                     roomUser = room.GetRoomUserByHabbo(TargetClient.GetHabbo().Id);
 
-                                    int Length = TargetClient.GetHabbo().Username.Length;
-                                    int Remove = 5;
-                                    int ToRemove = Remove += Length;
-                                    roomUser.Chat(Session, Input.Substring(ToRemove), false);
+                                    roomUser.Chat(Session, Input.Substring(5 + TargetClient.GetHabbo().Username.Length), false);
                                     return true;
                                 case "disconnect":
                                     if (Session.GetHabbo().Rank >= 7)
                                     {
                                         TargetClient = FonixEnvironment.GetGame().GetClientManager().GetClientByHabbo(Params[1]);
                                         roomUser = room.GetRoomUserByHabbo(TargetClient.GetHabbo().Id);
-                                        int Length2 = TargetClient.GetHabbo().Username.Length;
-                                        int Remove2 = 5;
-                                        int ToRemove2 = Remove2 += Length2;
                                         TargetClient.Disconnect();
                                     }
                                     return true;
@@ -271,7 +264,6 @@ namespace Dallatro.HabboHotel.Misc
                                         {
 
                                             int Rank = int.Parse(Params[2]);
-                                            Room RoomTarget2 = FonixEnvironment.GetGame().GetRoomManager().GetRoom(Session.GetHabbo().CurrentRoomId);
                                             GameClient TargetClient1 = FonixEnvironment.GetGame().GetClientManager().GetClientByHabbo((Params[1]));
                                             string name2 = TargetClient1.GetHabbo().Username;
 
@@ -304,7 +296,6 @@ namespace Dallatro.HabboHotel.Misc
                                         if (Params.Length == 3)
                                         {
                                             int EffectID = int.Parse(Params[2]);
-                                            Room RoomTarget1 = FonixEnvironment.GetGame().GetRoomManager().GetRoom(Session.GetHabbo().CurrentRoomId);
                                             GameClient TargetClient1 = FonixEnvironment.GetGame().GetClientManager().GetClientByHabbo((Params[1]));
                                             TargetClient1.GetHabbo().GetAvatarEffectsInventoryComponent().ApplyEffect(EffectID, true);
                                             return true;
@@ -750,10 +741,8 @@ namespace Dallatro.HabboHotel.Misc
                                 if (!Session.GetHabbo().HasFuse("fuse_admin"))
                                     return false;
 
-                                string mrimport = Input.Substring(5);
-
                                 ServerMessage poll2 = new ServerMessage(79u);
-                                poll2.AppendStringWithBreak(mrimport);
+                                poll2.AppendStringWithBreak(Input.Substring(5));
                                 poll2.AppendInt32(5);
                                 poll2.AppendInt32(133333);
                                 poll2.AppendStringWithBreak(FonixEnvironment.GetConfig().data["retro.name"] + " Good");
@@ -809,12 +798,11 @@ namespace Dallatro.HabboHotel.Misc
                                     return false;
 
                                 string almsg = Input.Substring(3);
-                                string usssernaczme = Session.GetHabbo().Username;
 
                                 if (FonixEnvironment.GetConfig().data["emu.ha.alerts"] == "1")
                                 {
                                     Console.WriteLine("[" + DateTime.Now.ToShortTimeString() + "]" + almsg);
-                                    Console.WriteLine("-" + usssernaczme);
+                                    Console.WriteLine("-" + Session.GetHabbo().Username);
                                 }
 
 
@@ -953,9 +941,9 @@ namespace Dallatro.HabboHotel.Misc
                                 {
                                     try
                                     {
-                                        RoomUser _p = Session.GetHabbo().CurrentRoom.UserList[i];
-                                        if (_p != null && _p.IsBot == false && _p.GetClient() != null && _p.GetClient().GetHabbo() != null)
-                                            _p.GetClient().GetHabbo().GetBadgeComponent().GiveBadge(Params[1], true);
+                                        RoomUser userToBadge = Session.GetHabbo().CurrentRoom.UserList[i];
+                                        if (userToBadge != null && userToBadge.IsBot == false && userToBadge.GetClient() != null && userToBadge.GetClient().GetHabbo() != null)
+                                            userToBadge.GetClient().GetHabbo().GetBadgeComponent().GiveBadge(Params[1], true);
                                     }
                                     catch (Exception ex) { Session.SendNotif2("Error: " + ex.ToString()); }
                                 }
@@ -982,7 +970,6 @@ namespace Dallatro.HabboHotel.Misc
                                 if (room5 == null)
                                     return false;
 
-                                RoomUser roomUser5 = room5.GetRoomUserByHabbo(TargetClient.GetHabbo().Username);
                                 RoomUser roomUserYou = room5.GetRoomUserByHabbo(Session.GetHabbo().Username);
 
                                 if (Session.GetHabbo().InRoom)
@@ -1316,9 +1303,7 @@ namespace Dallatro.HabboHotel.Misc
                                         {
                                             using (DatabaseClient dbClient = FonixEnvironment.GetDatabase().GetClient())
                                             {
-                                                string UID = Params[1];
-
-                                                dbClient.AddParamWithValue("username", UID);
+                                                dbClient.AddParamWithValue("username", Params[1]);
                                                 dbClient.query("DELETE FROM user_items WHERE user_id = '" + int.Parse(dbClient.query_string("SELECT id FROM users WHERE username = @username")) + "';");
                                                 Session.SendNotif2("Inventory cleared!");
                                             }
@@ -1466,15 +1451,12 @@ namespace Dallatro.HabboHotel.Misc
 
                                 DataTable OnlinePlayers = new DataTable("online");
 
-                                int oPCCoumn = OnlinePlayers.Columns.Count;
-
                                 using (DatabaseClient dbClient = FonixEnvironment.GetDatabase().GetClient())
                                 {
                                     OnlinePlayers = dbClient.query_read("SELECT SQL_NO_CACHE username FROM users WHERE online = '1';");
                                 }
 
-                                int oPCrows = OnlinePlayers.Rows.Count;
-                                string msg = "Users online (" + oPCrows + "):\r";
+                                string msg = "Users online (" + OnlinePlayers.Rows.Count + "):\r";
 
                                 foreach (DataRow dRow in OnlinePlayers.Rows)
                                 {
@@ -1494,7 +1476,7 @@ namespace Dallatro.HabboHotel.Misc
             {
 
             }
-            return Result = true;
+            return true;
         }
     }
 }

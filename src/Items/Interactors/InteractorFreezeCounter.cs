@@ -167,8 +167,7 @@ namespace Dallatro.HabboHotel.Items.Interactors
                                         i.ExtraData = "0";
                                     }
 
-                                    int score = int.Parse(i.ExtraData) + 10 * User2.GetClient().GetHabbo().frzLives;
-                                    i.ExtraData = score.ToString();
+                                    i.ExtraData = (int.Parse(i.ExtraData) + 10 * User2.GetClient().GetHabbo().frzLives).ToString();
                                     i.UpdateState(false, true);
                                 }
 
@@ -179,8 +178,7 @@ namespace Dallatro.HabboHotel.Items.Interactors
                                         i.ExtraData = "0";
                                     }
 
-                                    int score = int.Parse(i.ExtraData) + 10 * User2.GetClient().GetHabbo().frzLives;
-                                    i.ExtraData = score.ToString();
+                                    i.ExtraData = (int.Parse(i.ExtraData) + 10 * User2.GetClient().GetHabbo().frzLives).ToString();
                                     i.UpdateState(false, true);
                                 }
 

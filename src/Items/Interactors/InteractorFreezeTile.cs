@@ -88,8 +88,7 @@ namespace Dallatro.HabboHotel.Items.Interactors
                                     i.ExtraData = "0";
                                 }
 
-                                int score = int.Parse(i.ExtraData) - 10;
-                                i.ExtraData = score.ToString();
+                                i.ExtraData = (int.Parse(i.ExtraData) - 10).ToString();
                                 i.UpdateState(false, true);
                             }
 
@@ -100,8 +99,7 @@ namespace Dallatro.HabboHotel.Items.Interactors
                                     i.ExtraData = "0";
                                 }
 
-                                int score = int.Parse(i.ExtraData) - 10;
-                                i.ExtraData = score.ToString();
+                                i.ExtraData = (int.Parse(i.ExtraData) - 10).ToString();
                                 i.UpdateState(false, true);
                             }
 
@@ -481,11 +479,11 @@ namespace Dallatro.HabboHotel.Items.Interactors
                                 if (User.GetClient().GetHabbo().frzRange >= i)
                                 {
                                     Thread.Sleep(200);
-                                    foreach (RoomItem x1 in Item.GetRoom().FloorItems.Values)
+                                    foreach (RoomItem Tile in Item.GetRoom().FloorItems.Values)
                                     {
-                                        if (x1.GetBaseItem().Name == "es_tile" && (x1.GetX == Item.GetX && x1.GetY == Item.GetY + i || x1.GetX == Item.GetX && x1.GetY == Item.GetY - i || x1.GetX == Item.GetX + i && x1.GetY == Item.GetY || x1.GetX == Item.GetX - i && x1.GetY == Item.GetY))
+                                        if (Tile.GetBaseItem().Name == "es_tile" && (Tile.GetX == Item.GetX && Tile.GetY == Item.GetY + i || Tile.GetX == Item.GetX && Tile.GetY == Item.GetY - i || Tile.GetX == Item.GetX + i && Tile.GetY == Item.GetY || Tile.GetX == Item.GetX - i && Tile.GetY == Item.GetY))
                                         {
-                                            ApplyFreeze(Item, x1, User);
+                                            ApplyFreeze(Item, Tile, User);
                                         }
                                     }
                                 }                                
@@ -499,11 +497,11 @@ namespace Dallatro.HabboHotel.Items.Interactors
                                 if (User.GetClient().GetHabbo().frzRange >= i)
                                 {
                                     Thread.Sleep(200);
-                                    foreach (RoomItem x1 in Item.GetRoom().FloorItems.Values)
+                                    foreach (RoomItem Tile in Item.GetRoom().FloorItems.Values)
                                     {
-                                        if (x1.GetBaseItem().Name == "es_tile" && (x1.GetX == Item.GetX + i && x1.GetY == Item.GetY + i || x1.GetX == Item.GetX + i && x1.GetY == Item.GetY - i || x1.GetX == Item.GetX - i && x1.GetY == Item.GetY + i || x1.GetX == Item.GetX - i && x1.GetY == Item.GetY - i))
+                                        if (Tile.GetBaseItem().Name == "es_tile" && (Tile.GetX == Item.GetX + i && Tile.GetY == Item.GetY + i || Tile.GetX == Item.GetX + i && Tile.GetY == Item.GetY - i || Tile.GetX == Item.GetX - i && Tile.GetY == Item.GetY + i || Tile.GetX == Item.GetX - i && Tile.GetY == Item.GetY - i))
                                         {
-                                            ApplyFreeze(Item, x1, User);
+                                            ApplyFreeze(Item, Tile, User);
                                         }
                                     }
                                 }
@@ -519,16 +517,16 @@ namespace Dallatro.HabboHotel.Items.Interactors
                                 if (User.GetClient().GetHabbo().frzRange >= i)
                                 {
                                     Thread.Sleep(200);
-                                    foreach (RoomItem x1 in Item.GetRoom().FloorItems.Values)
+                                    foreach (RoomItem Tile in Item.GetRoom().FloorItems.Values)
                                     {
-                                        if (x1.GetBaseItem().Name == "es_tile" && (x1.GetX == Item.GetX + i && x1.GetY == Item.GetY + i || x1.GetX == Item.GetX + i && x1.GetY == Item.GetY - i || x1.GetX == Item.GetX - i && x1.GetY == Item.GetY + i || x1.GetX == Item.GetX - i && x1.GetY == Item.GetY - i))
+                                        if (Tile.GetBaseItem().Name == "es_tile" && (Tile.GetX == Item.GetX + i && Tile.GetY == Item.GetY + i || Tile.GetX == Item.GetX + i && Tile.GetY == Item.GetY - i || Tile.GetX == Item.GetX - i && Tile.GetY == Item.GetY + i || Tile.GetX == Item.GetX - i && Tile.GetY == Item.GetY - i))
                                         {
-                                            ApplyFreeze(Item, x1, User);
+                                            ApplyFreeze(Item, Tile, User);
                                         }
 
-                                        if (x1.GetBaseItem().Name == "es_tile" && (x1.GetX == Item.GetX && x1.GetY == Item.GetY + i || x1.GetX == Item.GetX && x1.GetY == Item.GetY - i || x1.GetX == Item.GetX + i && x1.GetY == Item.GetY || x1.GetX == Item.GetX - i && x1.GetY == Item.GetY))
+                                        if (Tile.GetBaseItem().Name == "es_tile" && (Tile.GetX == Item.GetX && Tile.GetY == Item.GetY + i || Tile.GetX == Item.GetX && Tile.GetY == Item.GetY - i || Tile.GetX == Item.GetX + i && Tile.GetY == Item.GetY || Tile.GetX == Item.GetX - i && Tile.GetY == Item.GetY))
                                         {
-                                            ApplyFreeze(Item, x1, User);
+                                            ApplyFreeze(Item, Tile, User);
                                         }
                                     }
                                 }

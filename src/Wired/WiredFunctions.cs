@@ -743,23 +743,23 @@ namespace Dallatro.HabboHotel.Wired
                                 // example, Item2 = 7 gives 3 and then 3000 ms, while Item2 = 0 or
                                 // 1 gives 0 and the loop never runs.
                                 int Item2 = (int)Data["Item2"];
-                                int TimeDouble = Item2 / 2;
+                                int Seconds = Item2 / 2;
                                 // Large values overflow this product. From Item2 = 4294968 it goes
                                 // past int.MaxValue and wraps in the default unchecked context. A
                                 // negative Item2 gives a negative delay. Item2 = -1 truncates to 0
                                 // and skips the loop, but -2 gives -1000 ms, and Thread.Sleep
                                 // throws ArgumentOutOfRangeException for any negative value except
                                 // -1.
-                                int SecondsTrigger = TimeDouble * 1000;
-                                // The loop ends when SecondsTrigger is zero, when the trigger and
+                                int Milliseconds = Seconds * 1000;
+                                // The loop ends when Milliseconds is zero, when the trigger and
                                 // action stop sharing a tile, or when the user has left the room.
-                                while (SecondsTrigger != 0 && trigger.GetX == action.GetX && trigger.GetY == action.GetY)
+                                while (Milliseconds != 0 && trigger.GetX == action.GetX && trigger.GetY == action.GetY)
                                 {
                                     // Thread.Sleep holds the calling thread for the whole interval
                                     // before each whisper. The first message therefore arrives one
                                     // interval after the call, and the method does not return
                                     // while the loop runs.
-                                    Thread.Sleep(SecondsTrigger);
+                                    Thread.Sleep(Milliseconds);
                                     if (trigger.GetRoom().GetRoomUserByHabbo(User.HabboId) != User)
                                         break;
                                     WrdActSusurros(User, trigger, action);

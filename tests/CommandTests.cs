@@ -47,7 +47,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void C1_C8_GivedrinkAndEffectsShowToTheRoom()
+        public void GivedrinkAndEffectsShowToTheRoom()
         {
             Player Owner = Host(6, out uint RoomId);
             Player Guest = Hotel.Enter(RoomId);
@@ -70,7 +70,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void C2_ShutdownByRankSevenIsLoggedAndStopsTheServer()
+        public void ShutdownByRankSevenIsLoggedAndStopsTheServer()
         {
             int Port = TestServer.Port + 2;
             Process Server = TestServer.Start(Port);
@@ -97,7 +97,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void C3_AddPetCommandsSetThePetType()
+        public void AddPetCommandsSetThePetType()
         {
             Player Owner = Host(1, out _);
             string[] Commands = { "addhorse", "addpigeon", "addgood", "addmonkey", "addmonster", "addplant", "addbunny", "addevil", "adddep", "addluv" };
@@ -116,7 +116,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void C4_C5_SayMakesTheTargetChatAndDisconnectClosesIt()
+        public void SayMakesTheTargetChatAndDisconnectClosesIt()
         {
             Player Owner = Host(7, out uint RoomId);
             Player Guest = Hotel.Enter(RoomId);
@@ -138,7 +138,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void C6_C7_SethomeForEveryoneAndGiverankDisconnects()
+        public void SethomeForEveryoneAndGiverankDisconnects()
         {
             Player Owner = Host(7, out uint RoomId);
             Player Guest = Hotel.Enter(RoomId);
@@ -164,7 +164,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void C9_UnloadSendsEveryoneOutAndTheRoomReloads()
+        public void UnloadSendsEveryoneOutAndTheRoomReloads()
         {
             Player Owner = Host(1, out uint RoomId);
             Player Guest = Hotel.Enter(RoomId);
@@ -180,7 +180,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void C10_DisablediagonalTogglesDiagonalSteps()
+        public void DisablediagonalTogglesDiagonalSteps()
         {
             Player Owner = Host(1, out _);
 
@@ -196,7 +196,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void C11_SetmaxSavesUsersMaxAndUnloadsTheRoom()
+        public void SetmaxSavesUsersMaxAndUnloadsTheRoom()
         {
             Player Owner = Host(1, out uint RoomId);
 
@@ -213,7 +213,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void C12_PushAndPullMoveTheNeighbour()
+        public void PushAndPullMoveTheNeighbour()
         {
             Player Staff = Host(5, out uint RoomId);
             Player Guest = Hotel.Enter(RoomId);
@@ -233,7 +233,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void C13_C15_C16_InventoryVoucherAndBotsReload()
+        public void InventoryVoucherAndBotsReload()
         {
             Player Admin = Host(7, out _);
             uint Lamp = Hotel.Item(Admin, "lamp_basic");
@@ -257,7 +257,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void C14_S7_CatalogueIndexByRankAndReload()
+        public void CatalogueIndexByRankAndReload()
         {
             Player Guest = Hotel.Login(1);
             Player Mod = Host(5, out _);
@@ -295,7 +295,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void C17_SummonAndFollowMoveUsersBetweenRooms()
+        public void SummonAndFollowMoveUsersBetweenRooms()
         {
             Player Admin = Host(6, out uint Here);
             Player Target = Host(1, out uint There);
@@ -316,7 +316,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void C18_C19_CoordsAndOverride()
+        public void CoordsAndOverride()
         {
             uint RoomId = Hotel.Room(Hotel.User(1));
             Hotel.RoomItem(RoomId, "table_basic", 1, 0);
@@ -342,7 +342,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void C20_C22_CoinsMasscreditsGlobalcreditsAndPixels()
+        public void CoinsMasscreditsGlobalcreditsAndPixels()
         {
             Player Admin = Host(7, out _);
             Player Target = Hotel.Login(1);
@@ -376,7 +376,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void C21_C28_PollAndMimicReachTheRoom()
+        public void PollAndMimicReachTheRoom()
         {
             Player Admin = Host(6, out uint RoomId);
             Player Guest = Hotel.User(1);
@@ -397,7 +397,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void C23_HotelAlertsReachEveryoneOnline()
+        public void HotelAlertsReachEveryoneOnline()
         {
             Player Admin = Host(6, out _);
             Player Idle = Hotel.Login(1);
@@ -413,7 +413,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void C24_C25_FreezeAndRoommute()
+        public void FreezeAndRoommute()
         {
             Player Admin = Host(6, out uint RoomId);
             Player Guest = Hotel.Enter(RoomId);
@@ -437,7 +437,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void C26_SetspeedDrivesTheRoller()
+        public void SetspeedDrivesTheRoller()
         {
             Player Admin = Hotel.Login(6);
             uint RoomId = Hotel.Room(Admin);
@@ -458,7 +458,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void C27_GivebadgeRoombadgeMassbadge()
+        public void GivebadgeRoombadgeMassbadge()
         {
             Player Admin = Host(7, out uint RoomId);
             Player Guest = Hotel.Enter(RoomId);
@@ -479,7 +479,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void C29_UserinfoForOnlineAndOfflineUsers()
+        public void UserinfoForOnlineAndOfflineUsers()
         {
             Player Admin = Host(6, out uint RoomId);
             Player Guest = Hotel.Enter(RoomId);
@@ -495,7 +495,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void C30_InvisibleHidesTheUserOnEntry()
+        public void InvisibleHidesTheUserOnEntry()
         {
             Player Owner = Host(1, out uint RoomId);
             Player Mod = Hotel.Enter(RoomId, 5);
@@ -514,7 +514,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void C31_BanAndSuperbanRefuseLoginAfter()
+        public void BanAndSuperbanRefuseLoginAfter()
         {
             Player Mod = Host(5, out uint RoomId);
             Player Target = Hotel.Enter(RoomId);
@@ -545,7 +545,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void C32_C33_RoomkickRoomalertAndAlert()
+        public void RoomkickRoomalertAndAlert()
         {
             Player Owner = Hotel.Login(1);
             uint RoomId = Hotel.Room(Owner);
@@ -578,7 +578,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void C34_C35_MuteUnmuteKickSoftkick()
+        public void MuteUnmuteKickSoftkick()
         {
             Player Mod = Host(5, out uint RoomId);
             Player Guest = Hotel.Enter(RoomId);
@@ -613,7 +613,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void C36_EmptyClearsAnInventory()
+        public void EmptyClearsAnInventory()
         {
             Player Admin = Host(7, out uint RoomId);
             Player Guest = Hotel.Enter(RoomId);
@@ -639,7 +639,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void C37_C38_CommandsAndInformation()
+        public void CommandsAndInformation()
         {
             Player Guest = Host(1, out _);
             Player Mod = Host(5, out _);
@@ -664,7 +664,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void C39_C40_C41_AboutRoominfoWhosonline()
+        public void AboutRoominfoWhosonline()
         {
             Player Owner = Host(1, out uint RoomId);
             Player Guest = Hotel.Enter(RoomId);

@@ -19,7 +19,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void F1_GatesJoinTeamsWithTheirEffect()
+        public void GatesJoinTeamsWithTheirEffect()
         {
             Player Owner = Hotel.Login(1);
             uint RoomId = Hotel.Room(Owner);
@@ -35,7 +35,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void F2_CounterStepsPresetsStartsScoresAndStops()
+        public void CounterStepsPresetsStartsScoresAndStops()
         {
             Player Owner = Hotel.Login(1);
             uint Counter = Hotel.Item(Owner, "es_counter", "600");
@@ -80,7 +80,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void F3_BlastsHitFreezeAndEliminateUntilOneTeamWins()
+        public void BlastsHitFreezeAndEliminateUntilOneTeamWins()
         {
             Player Owner = Hotel.Login(1);
             uint RoomId = Hotel.Room(Owner);

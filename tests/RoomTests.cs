@@ -8,7 +8,7 @@ namespace Dallatro.Tests
     public class RoomTests
     {
         [Fact]
-        public void S3_EnterRoomShowsEveryoneAndRefusesFullRoom()
+        public void EnterRoomShowsEveryoneAndRefusesFullRoom()
         {
             Player Owner = Hotel.Login(1);
             uint RoomId = Hotel.Room(Owner, 2);
@@ -37,7 +37,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void S4_WalkStepsToGoalAvoidingBlockedTiles()
+        public void WalkStepsToGoalAvoidingBlockedTiles()
         {
             Player Owner = Hotel.Login(1);
             uint RoomId = Hotel.Room(Owner);
@@ -53,7 +53,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void S5_ChatAndShoutReachEveryoneInTheRoom()
+        public void ChatAndShoutReachEveryoneInTheRoom()
         {
             Player Owner = Hotel.Login(1);
             uint RoomId = Hotel.Room(Owner);
@@ -70,7 +70,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void S6_PlaceFromInventoryAndUseSwitchesState()
+        public void PlaceFromInventoryAndUseSwitchesState()
         {
             Player Owner = Hotel.Login(1);
             uint Lamp = Hotel.Item(Owner, "lamp_basic");
@@ -99,7 +99,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void N1_StarterGiftPlacedWithStateOneOpensForTheOpenerAlone()
+        public void StarterGiftPlacedWithStateOneOpensForTheOpenerAlone()
         {
             Player Owner = Hotel.Login(1);
             uint Gift = Hotel.Item(Owner, "newbie_present", "");

@@ -8,7 +8,7 @@ namespace Dallatro.Tests
     public class ServerTests
     {
         [Fact]
-        public void S1_StartReadsConfigOpensDatabaseAndListens()
+        public void StartReadsConfigOpensDatabaseAndListens()
         {
             Player Stale = Hotel.User(1);
             Db.Scalar("UPDATE users SET online = '1' WHERE id = @p0", Stale.Id);
@@ -27,7 +27,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void S2_LoginByTicketRefusesUnknownAndBanned()
+        public void LoginByTicketRefusesUnknownAndBanned()
         {
             Player Good = Hotel.Login(1);
             Assert.Equal("1", Db.Str("SELECT online FROM users WHERE id = @p0", Good.Id));

@@ -22,7 +22,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void W1_SetupDialogsForEveryWiredFurniWithAndWithoutRow()
+        public void SetupDialogsForEveryWiredFurniWithAndWithoutRow()
         {
             Player Owner = Hotel.Login(1);
             uint RoomId = Hotel.Room(Owner);
@@ -79,7 +79,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void W2_EnterRoomWhispersTheMessage()
+        public void EnterRoomWhispersTheMessage()
         {
             Player Owner = Hotel.Login(1);
             uint RoomId = Hotel.Room(Owner);
@@ -91,7 +91,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void W3_WalksOnWhispersAndWalksOffTeleports()
+        public void WalksOnWhispersAndWalksOffTeleports()
         {
             Player Owner = Hotel.Login(1);
             uint RoomId = Hotel.Room(Owner);
@@ -113,7 +113,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void W4_SaySomethingTogglesTheSelectedFurni()
+        public void SaySomethingTogglesTheSelectedFurni()
         {
             Player Owner = Hotel.Login(1);
             uint RoomId = Hotel.Room(Owner);
@@ -130,7 +130,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void W5_StateChangedFiresOnASwitchUse()
+        public void StateChangedFiresOnASwitchUse()
         {
             Player Owner = Hotel.Login(1);
             uint RoomId = Hotel.Room(Owner);
@@ -144,7 +144,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void W6_PeriodicallyWhispersAtTheInterval()
+        public void PeriodicallyWhispersAtTheInterval()
         {
             Player Owner = Hotel.Login(1);
             uint RoomId = Hotel.Room(Owner);
@@ -162,7 +162,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void W7_GameStartsMovesAndGameEndsWhispers()
+        public void GameStartsMovesAndGameEndsWhispers()
         {
             Player Owner = Hotel.Login(1);
             uint RoomId = Hotel.Room(Owner);
@@ -184,7 +184,7 @@ namespace Dallatro.Tests
         }
 
         [Fact]
-        public void W8_MoveOnlyOntoOpenTilesAndTeleportOntoSelected()
+        public void MoveOnlyOntoOpenTilesAndTeleportOntoSelected()
         {
             Player Owner = Hotel.Login(1);
             uint RoomId = Hotel.Room(Owner);
